@@ -4,13 +4,14 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Xml.Serialization;
 using System.Text;
-using IdLibrary;
 
 using NLog;
 
 //============================================================================
 namespace TallaVio
 {
+    using TriResult = IdLibrary.TriResult;
+
     [Serializable]
     public class PhoneItem
     {
@@ -147,7 +148,7 @@ namespace TallaVio
         //------------------------------------------------------------------------
         public string LogitToString( LogLevel aLevel, string aIndent, string aHeader)
         {
-            if ( ! IdLibrary.IdLibrary.WithinLoggerLevel( aLevel))
+            if ( ! IdLibrary.WithinLoggerLevel( aLevel))
                 return "";
 
             StringBuilder sb = new StringBuilder();
@@ -166,7 +167,7 @@ namespace TallaVio
         //------------------------------------------------------------------------
         public string LogitLToString( LogLevel aLevel, string aIndent, string aHeader)
         {
-            if ( ! IdLibrary.IdLibrary.WithinLoggerLevel( aLevel))
+            if ( ! IdLibrary.WithinLoggerLevel( aLevel))
                 return "";
 
             StringBuilder sb = new StringBuilder();
@@ -185,7 +186,7 @@ namespace TallaVio
             {
                 XmlSerializer s = new XmlSerializer( typeof( PhoneItem));
 
-                using( StringWriter w = new Utf8StringWriter())
+                using( StringWriter w = new IdLibrary.Utf8StringWriter())
                 {
                     s.Serialize( w, this);
                     return w.ToString();
@@ -498,7 +499,7 @@ namespace TallaVio
                 line2 = ")";
 
                 myCmd = line1 + dbFields + line2;
-                result = IdLibrary.IdLibrary.RunSqlNonQuery( myCmd,
+                result = IdLibrary.RunSqlNonQuery( myCmd,
                     aConnection,
                     aTrans,
                     aDbName,
@@ -602,7 +603,7 @@ namespace TallaVio
 
                 myCmd = "DROP TABLE dbo." + aTableName;
                 
-                result = IdLibrary.IdLibrary.RunSqlNonQuery( myCmd,
+                result = IdLibrary.RunSqlNonQuery( myCmd,
                     aConnection,
                     aTrans,
                     aDbName,
@@ -719,13 +720,13 @@ namespace TallaVio
                         "'" + SqlEscape( mLowerID) + "', " +
                         "'" + SqlEscape( mManufacturer) + "', " +
                         "'" + SqlEscape( mSerialNumber) + "', " +
-                        IdLibrary.IdLibrary.BoolToBit( mIsDigital) + ", " +
+                        IdLibrary.BoolToBit( mIsDigital) + ", " +
                         "'" + mLastChange.ToString( "yyyyMMdd HH:mm:ss") + "'";
                 line3 = ");";
 
                 myCmd = line1 + dbFields + line2 + dbFieldValues + line3;
 
-                result = IdLibrary.IdLibrary.RunSqlNonQuery( myCmd,
+                result = IdLibrary.RunSqlNonQuery( myCmd,
                     aConnection,
                     aTrans,
                     aDbName,
@@ -832,7 +833,7 @@ namespace TallaVio
                         "LowerID = '" + SqlEscape( mLowerID) + "', " +
                         "Manufacturer = '" + SqlEscape( mManufacturer) + "', " +
                         "SerialNumber = '" + SqlEscape( mSerialNumber) + "', " +
-                        "IsDigital = " + IdLibrary.IdLibrary.BoolToBit( mIsDigital) + ", " +
+                        "IsDigital = " + IdLibrary.BoolToBit( mIsDigital) + ", " +
                         "LastChange = '" + mLastChange.ToString( "yyyyMMdd HH:mm:ss") + "'";
                 Line2 = " WHERE LowerID =";
                 whereClause = "'" + SqlEscape( mLowerID) + "'";
@@ -840,7 +841,7 @@ namespace TallaVio
 
                 myCmd = Line1 + dbFields + Line2 + whereClause + Line3;
 
-                result = IdLibrary.IdLibrary.RunSqlNonQuery( myCmd,
+                result = IdLibrary.RunSqlNonQuery( myCmd,
                     aConnection,
                     aTrans,
                     aDbName,
@@ -954,7 +955,7 @@ namespace TallaVio
 
                 myCmd = line1 + line2 + line3;
 
-                result = IdLibrary.IdLibrary.RunSqlNonQuery( myCmd,
+                result = IdLibrary.RunSqlNonQuery( myCmd,
                     aConnection,
                     aTrans,
                     aDbName,
@@ -1178,7 +1179,7 @@ namespace TallaVio
             logger.Info( "TestDatabase:2: Testing OpenDb");
             try
             {
-                myConnection = IdLibrary.IdLibrary.OpenDbConnection( null, aDbName, aUserID, aPassword);
+                myConnection = IdLibrary.OpenDbConnection( null, aDbName, aUserID, aPassword);
                 if ( myConnection == null)
                 {
                     logger.Error( "TestDatabase: Can't open connection to database '" +
@@ -1198,7 +1199,7 @@ namespace TallaVio
             {
                 myTransaction = myConnection.BeginTransaction();
                 result = DropTable( "PhoneItem", myConnection, myTransaction);
-                if ( IdLibrary.IdLibrary.AnyIdError( result))
+                if ( IdLibrary.AnyIdError( result))
                     logger.Info( "TestDatabase: Initial drop of 'PhoneItem' returned " + result + ", ignore");
                 else
                     logger.Info( "TestDatabase: Initial drop of 'PhoneItem' returned " + result);
@@ -1227,7 +1228,7 @@ namespace TallaVio
 
                 logger.Info( "TestDatabase: CreateTable test returned " + result);
 
-                if ( IdLibrary.IdLibrary.AnyIdError( result))
+                if ( IdLibrary.AnyIdError( result))
                 {
                     logger.Info( "TestDatabase: Create of 'PhoneItem' failed (Cnt=" + result + ")");
                     myTransaction.Rollback();
@@ -1272,7 +1273,7 @@ namespace TallaVio
                 myTransaction = myConnection.BeginTransaction();
                 result = fi1.InsertRecord( "PhoneItem", myConnection, myTransaction);
 
-                if ( IdLibrary.IdLibrary.AnyIdError( result))
+                if ( IdLibrary.AnyIdError( result))
                 {
                     logger.Info( "TestDatabase: Insert record 1 for 'PhoneItem' failed (Cnt=" + result + ")");
                     myTransaction.Rollback();

@@ -76,7 +76,7 @@ namespace MyNameSpace
          // A failed drop is only logged, so a first run with no existing table still goes on to
          // create it.
          TriResultFurkle = FloorItem.DropTable("FloorItem", ConnectionSql, ObjectSqlTrX);
-         if  (TriResultFurkle != IdLibrary.TriResult.Succeeded)
+         if  (TriResultFurkle != IdLibrary.TriResult.SUCCESS)
          {
             logger.Info("InsertSampleFloor: Can't drop FloorItem, ignoring");
          }
@@ -88,7 +88,7 @@ namespace MyNameSpace
          ObjectSqlTrX = ConnectionSql.BeginTransaction();
 
          TriResultFurkle = FloorItem.CreateTable("FloorItem", ConnectionSql, ObjectSqlTrX);
-         if (TriResultFurkle != IdLibrary.TriResult.Succeeded)
+         if (TriResultFurkle != IdLibrary.TriResult.SUCCESS)
          {
             logger.Error("InsertSampleFloor: Failed to create FloorItem table");
             ObjectSqlTrX.Rollback();
@@ -103,7 +103,7 @@ namespace MyNameSpace
          // Insert runs after create has been committed; a rollback here undoes only the insert and
          // leaves the empty table in place.
          TriResultFurkle = FloorItemFurkle.InsertRecord("FloorItem", ConnectionSql, ObjectSqlTrX);
-         if (TriResultFurkle != IdLibrary.TriResult.Succeeded)
+         if (TriResultFurkle != IdLibrary.TriResult.SUCCESS)
          {
             logger.Error("InsertSampleFloor: Failed to insert FloorItem record");
             ObjectSqlTrX.Rollback();
@@ -119,7 +119,7 @@ namespace MyNameSpace
          DbResultFurkle.LowerIDValue = FloorItemFurkle.LowerIDValue;
          // Runs without a transaction because all earlier transactions are already committed.
          TriResultFurkle = DbResultFurkle.SqlSelectByLowerId("FloorItem", ConnectionSql);
-         if (TriResultFurkle != IdLibrary.TriResult.Succeeded)
+         if (TriResultFurkle != IdLibrary.TriResult.SUCCESS)
          {
             logger.Error("InsertSampleFloor: Failed SQL select");
             ConnectionSql.Close();
@@ -134,7 +134,7 @@ namespace MyNameSpace
             ObjectSqlTrX = ConnectionSql.BeginTransaction();
 
             TriResultFurkle = DbResultFurkle.DeleteRecordByLowerId("FloorItem", ConnectionSql, ObjectSqlTrX);
-            if (TriResultFurkle != IdLibrary.TriResult.Succeeded)
+            if (TriResultFurkle != IdLibrary.TriResult.SUCCESS)
             {
                logger.Error("InsertSampleFloor: Failed delete flooritem and subordinate records");
                ObjectSqlTrX.Rollback();
@@ -149,7 +149,7 @@ namespace MyNameSpace
 
             // Unlike the drop at the start, a failure here is treated as an error and rolled back.
             TriResultFurkle = FloorItem.DropTable("FloorItem", ConnectionSql, ObjectSqlTrX);
-            if (TriResultFurkle != IdLibrary.TriResult.Succeeded)
+            if (TriResultFurkle != IdLibrary.TriResult.SUCCESS)
             {
                logger.Error("InsertSampleFloor: Failed drop flooritem and subordinate tables");
                ObjectSqlTrX.Rollback();
