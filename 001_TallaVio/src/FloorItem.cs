@@ -739,10 +739,10 @@ namespace TallaVio
 				}
 
 
-				logger.Info("UpdateRecordByLowerId:3: Calling mOffices.UpdateRecordByLowerId(OfficeList, aConnection, aTrans)");
-				// The offices update goes through the connection and transaction overload, so no
-				// database name or credentials are passed to it.
-				triResult = mOffices.UpdateRecordByLowerId("OfficeList", aConnection, aTrans);
+				logger.Info("UpdateRecordByLowerId:3: Calling mOffices.UpdateRecordByLowerId(OfficeList, aConnection, aTrans, aDbName, aUserID, aPassword)");
+				// The offices are updated with the same connection, transaction, database name and
+				// credentials as this row.
+				triResult = mOffices.UpdateRecordByLowerId("OfficeList", aConnection, aTrans, aDbName, aUserID, aPassword);
 				if (triResult == IdLibrary.TriResult.FAIL)
 				{
 					logger.Error("UpdateRecordByLowerId: " + mOffices + ".UpdateRecord() failed");

@@ -690,24 +690,24 @@ namespace TallaVio
                 }
 
                 // Update subrecords:
-                logger.Info("UpdateRecordByLowerId:3: Calling mComputers.UpdateRecordByLowerId(ComputerList, aConnection, aTrans)");
-                lRes = mComputers.UpdateRecordByLowerId("ComputerList", aConnection, aTrans);
+                logger.Info("UpdateRecordByLowerId:3: Calling mComputers.UpdateRecordByLowerId(ComputerList, aConnection, aTrans, aDbName, aUserID, aPassword)");
+                lRes = mComputers.UpdateRecordByLowerId("ComputerList", aConnection, aTrans, aDbName, aUserID, aPassword);
                 if (lRes == TriResult.FAIL)
                 {
                     logger.Error("UpdateRecordByLowerId: " + mComputers + ".UpdateRecord() failed");
                     return (TriResult.FAIL);
                 }
                 logger.Trace("UpdateRecordByLowerId: " + mComputers + ".UpdateRecord() returned " + lRes);
-                logger.Info("UpdateRecordByLowerId:3: Calling mPhones.UpdateRecordByLowerId(PhoneList, aConnection, aTrans)");
-                lRes = mPhones.UpdateRecordByLowerId("PhoneList", aConnection, aTrans);
+                logger.Info("UpdateRecordByLowerId:3: Calling mPhones.UpdateRecordByLowerId(PhoneList, aConnection, aTrans, aDbName, aUserID, aPassword)");
+                lRes = mPhones.UpdateRecordByLowerId("PhoneList", aConnection, aTrans, aDbName, aUserID, aPassword);
                 if (lRes == TriResult.FAIL)
                 {
                     logger.Error("UpdateRecordByLowerId: " + mPhones + ".UpdateRecord() failed");
                     return (TriResult.FAIL);
                 }
                 logger.Trace("UpdateRecordByLowerId: " + mPhones + ".UpdateRecord() returned " + lRes);
-                logger.Info("UpdateRecordByLowerId:3: Calling mOccupant.UpdateRecordByLowerId(PersonItem, aConnection, aTrans)");
-                lRes = mOccupant.UpdateRecordByLowerId("PersonItem", aConnection, aTrans);
+                logger.Info("UpdateRecordByLowerId:3: Calling mOccupant.UpdateRecordByLowerId(PersonItem, aConnection, aTrans, aDbName, aUserID, aPassword)");
+                lRes = mOccupant.UpdateRecordByLowerId("PersonItem", aConnection, aTrans, aDbName, aUserID, aPassword);
                 if (lRes == TriResult.FAIL)
                 {
                     logger.Error("UpdateRecordByLowerId: " + mOccupant + ".UpdateRecord() failed");
