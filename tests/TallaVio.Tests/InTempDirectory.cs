@@ -13,7 +13,7 @@ namespace TallaVio.Tests
     public abstract class InTempDirectory : IDisposable
     {
         private readonly String mHome = Directory.GetCurrentDirectory();
-        protected readonly String mDir = Directory.CreateTempSubdirectory("tallavio").FullName;
+        private readonly String mDir = Directory.CreateTempSubdirectory("tallavio").FullName;
 
         protected InTempDirectory()
         {
