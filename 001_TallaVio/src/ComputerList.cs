@@ -124,7 +124,7 @@ namespace TallaVio
         {
             mUpperID = aFrom.mUpperID;
             mLowerID = aFrom.mLowerID;
-            mTheList = new List<ComputerItem>(aFrom.mTheList);
+            mTheList = aFrom.mTheList.ConvertAll(item => new ComputerItem(item));
             mCurIdx = aFrom.mCurIdx;
         }
 
@@ -498,7 +498,7 @@ namespace TallaVio
         {
             try
             {
-                StreamWriter sw = new StreamWriter(fileName);
+                using StreamWriter sw = new StreamWriter(fileName);
                 sw.Write(ToXML());
                 sw.Close();
             }

@@ -227,7 +227,7 @@ namespace TallaVio
 		{
 			try
 			{
-				StreamWriter wrFile = new StreamWriter(fileName);
+				using StreamWriter wrFile = new StreamWriter(fileName);
 				wrFile.Write (this.ToXML());
 				wrFile.Close();
 			}

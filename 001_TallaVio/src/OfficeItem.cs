@@ -221,7 +221,7 @@ namespace TallaVio
             try
             {
                 // throws IOException
-                StreamWriter outp = new StreamWriter(fileName);
+                using StreamWriter outp = new StreamWriter(fileName);
                 outp.Write(this.ToXML());
                 outp.Close();
             }

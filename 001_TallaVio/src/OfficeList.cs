@@ -66,7 +66,7 @@ namespace TallaVio
         {
             mUpperID = aFrom.mUpperID;
             mLowerID = aFrom.mLowerID;
-            mTheList = new List<OfficeItem>(aFrom.mTheList);
+            mTheList = aFrom.mTheList.ConvertAll(item => new OfficeItem(item));
             mCurIdx = aFrom.mCurIdx;
         }
 
@@ -459,7 +459,7 @@ namespace TallaVio
 
             try
             {
-                System.IO.StreamWriter fw = new System.IO.StreamWriter(fileName);
+                using System.IO.StreamWriter fw = new System.IO.StreamWriter(fileName);
                 fw.Write(ToXML());
                 fw.Close();
             }

@@ -169,7 +169,7 @@ namespace TallaVio
         {
         try
         {
-        StreamWriter sw = new StreamWriter(fileName);
+        using StreamWriter sw = new StreamWriter(fileName);
         sw.Write(ToXML());
         sw.Close();
         }

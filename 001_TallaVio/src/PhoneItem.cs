@@ -225,7 +225,7 @@ namespace TallaVio
         {
             try
             {
-                StreamWriter myWriter = new StreamWriter( fileName);
+                using StreamWriter myWriter = new StreamWriter( fileName);
                 myWriter.Write( this.ToXML());
                 myWriter.Close();
             }

@@ -84,7 +84,7 @@ namespace TallaVio
         {
             mUpperID = aFrom.mUpperID;
             mLowerID = aFrom.mLowerID;
-            mTheList = new List<PhoneItem>(aFrom.mTheList);
+            mTheList = aFrom.mTheList.ConvertAll(item => new PhoneItem(item));
             mCurIdx = aFrom.mCurIdx;
         }
 
@@ -343,7 +343,7 @@ namespace TallaVio
         {
             try
             {
-                StreamWriter sw = new StreamWriter(fileName);
+                using StreamWriter sw = new StreamWriter(fileName);
                 sw.Write(ToXML());
                 sw.Close();
             }
