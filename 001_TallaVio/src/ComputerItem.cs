@@ -181,25 +181,17 @@ namespace TallaVio
             string aUserID,
             string aPassword)
         {
-            try
-            {
-                string myCmd = "CREATE TABLE " + aTableName + "(" +
-                        "UpperID UNIQUEIDENTIFIER DEFAULT NEWID(), " +
-                        "LowerID UNIQUEIDENTIFIER DEFAULT NEWID(), " +
-                        "Ram int, " +
-                        "Cpu int, " +
-                        "OsVersion varchar(255)" +
-                        ")";
+            string myCmd = "CREATE TABLE " + aTableName + "(" +
+                    "UpperID UNIQUEIDENTIFIER DEFAULT NEWID(), " +
+                    "LowerID UNIQUEIDENTIFIER DEFAULT NEWID(), " +
+                    "Ram int, " +
+                    "Cpu int, " +
+                    "OsVersion varchar(255)" +
+                    ")";
 
-                TriResult result = IdLibrary.RunSqlNonQuery( myCmd, aConnection, aTrans, aDbName, aUserID, aPassword);
-                logger.Trace( "CreateTable: RunSql returned " + result);
-                return result;
-            }
-            catch ( Exception ex)
-            {
-                logger.Error( "CreateTable: Got ex: " + ex);
-                return TriResult.FAIL;
-            }
+            TriResult result = IdLibrary.RunSqlNonQuery( myCmd, aConnection, aTrans, aDbName, aUserID, aPassword);
+            logger.Trace( "CreateTable: RunSql returned " + result);
+            return result;
         }
 
         //************************************************************************
@@ -210,19 +202,11 @@ namespace TallaVio
             string aUserID,
             string aPassword)
         {
-            try
-            {
-                string myCmd = "DROP TABLE dbo." + aTableName;
+            string myCmd = "DROP TABLE dbo." + aTableName;
 
-                TriResult result = IdLibrary.RunSqlNonQuery( myCmd, aConnection, aTrans, aDbName, aUserID, aPassword);
-                logger.Trace( "DropTable: RunSql returned " + result);
-                return result;
-            }
-            catch ( Exception ex)
-            {
-                logger.Error( "DropTable: Got ex: " + ex);
-                return TriResult.FAIL;
-            }
+            TriResult result = IdLibrary.RunSqlNonQuery( myCmd, aConnection, aTrans, aDbName, aUserID, aPassword);
+            logger.Trace( "DropTable: RunSql returned " + result);
+            return result;
         }
 
         /*****************************************************************************/
@@ -235,24 +219,16 @@ namespace TallaVio
             string aUserID,
             string aPassword)
         {
-            try
-            {
-                string myCmd = "INSERT INTO " + aTableName +
-                        " (UpperID, LowerID, Ram, Cpu, OsVersion)" +
-                        " Values (@UpperID, @LowerID, @Ram, @Cpu, @OsVersion);";
+            string myCmd = "INSERT INTO " + aTableName +
+                    " (UpperID, LowerID, Ram, Cpu, OsVersion)" +
+                    " Values (@UpperID, @LowerID, @Ram, @Cpu, @OsVersion);";
 
-                TriResult result = IdLibrary.RunSqlNonQuery( myCmd, aConnection, aTrans, aDbName, aUserID, aPassword,
-                    SqlParameters());
-                logger.Info( "InsertRecord:2: RunSqlNonQuery returned " + result);
-                if ( result == TriResult.FAIL)
-                    logger.Error( "InsertRecord: SQL INSERT command failed");
-                return result;
-            }
-            catch ( Exception ex)
-            {
-                logger.Error( "InsertRecord: Got ex: " + ex);
-                return TriResult.FAIL;
-            }
+            TriResult result = IdLibrary.RunSqlNonQuery( myCmd, aConnection, aTrans, aDbName, aUserID, aPassword,
+                SqlParameters());
+            logger.Info( "InsertRecord:2: RunSqlNonQuery returned " + result);
+            if ( result == TriResult.FAIL)
+                logger.Error( "InsertRecord: SQL INSERT command failed");
+            return result;
         }
 
         /*****************************************************************************/
@@ -263,24 +239,16 @@ namespace TallaVio
             string aUserID,
             string aPassword)
         {
-            try
-            {
-                string myCmd = "UPDATE " + aTableName + " SET " +
-                        "UpperID = @UpperID, LowerID = @LowerID, Ram = @Ram, Cpu = @Cpu, OsVersion = @OsVersion" +
-                        " WHERE LowerID = @LowerID;";
+            string myCmd = "UPDATE " + aTableName + " SET " +
+                    "UpperID = @UpperID, LowerID = @LowerID, Ram = @Ram, Cpu = @Cpu, OsVersion = @OsVersion" +
+                    " WHERE LowerID = @LowerID;";
 
-                TriResult result = IdLibrary.RunSqlNonQuery( myCmd, aConnection, aTrans, aDbName, aUserID, aPassword,
-                    SqlParameters());
-                logger.Trace( "UpdateRecordByLowerId: RunSqlNonQuery returned " + result);
-                if ( result == TriResult.FAIL)
-                    logger.Error( "UpdateRecordByLowerId: SQL UPDATE command failed");
-                return result;
-            }
-            catch ( Exception ex)
-            {
-                logger.Error( "UpdateRecordByLowerId: Got ex: " + ex);
-                return TriResult.FAIL;
-            }
+            TriResult result = IdLibrary.RunSqlNonQuery( myCmd, aConnection, aTrans, aDbName, aUserID, aPassword,
+                SqlParameters());
+            logger.Trace( "UpdateRecordByLowerId: RunSqlNonQuery returned " + result);
+            if ( result == TriResult.FAIL)
+                logger.Error( "UpdateRecordByLowerId: SQL UPDATE command failed");
+            return result;
         }
 
         /*****************************************************************************/
@@ -291,22 +259,14 @@ namespace TallaVio
             string aUserID,
             string aPassword)
         {
-            try
-            {
-                string myCmd = "DELETE FROM " + aTableName + " WHERE LowerID = @LowerID;";
+            string myCmd = "DELETE FROM " + aTableName + " WHERE LowerID = @LowerID;";
 
-                TriResult result = IdLibrary.RunSqlNonQuery( myCmd, aConnection, aTrans, aDbName, aUserID, aPassword,
-                    new SqlParameter( "@LowerID", mLowerID));
-                if ( result == TriResult.FAIL)
-                    logger.Error( "DeleteRecordByLowerId: RunSqlNonQuery failed");
-                logger.Trace( "DeleteRecordByLowerId: RunSql returned " + result);
-                return result;
-            }
-            catch ( Exception ex)
-            {
-                logger.Error( "DeleteRecordByLowerId: Got ex: " + ex);
-                return TriResult.FAIL;
-            }
+            TriResult result = IdLibrary.RunSqlNonQuery( myCmd, aConnection, aTrans, aDbName, aUserID, aPassword,
+                new SqlParameter( "@LowerID", mLowerID));
+            if ( result == TriResult.FAIL)
+                logger.Error( "DeleteRecordByLowerId: RunSqlNonQuery failed");
+            logger.Trace( "DeleteRecordByLowerId: RunSql returned " + result);
+            return result;
         }
 
         /*****************************************************************************/
