@@ -252,20 +252,20 @@ namespace TallaVio
         }
 
         /*****************************************************************************/
-        public TriResult DeleteRecordByLowerId( string aTableName,
+        public TriResult DeleteRecordByWhere( string aTableName,
             SqlConnection aConnection,
             SqlTransaction aTrans,
             string aDbName,
             string aUserID,
-            string aPassword)
+            string aPassword,
+            string aWhereClause)
         {
-            string myCmd = "DELETE FROM " + aTableName + " WHERE LowerID = @LowerID;";
+            string myCmd = "DELETE FROM " + aTableName + " WHERE " + aWhereClause + ";";
 
-            TriResult result = IdLibrary.RunSqlNonQuery( myCmd, aConnection, aTrans, aDbName, aUserID, aPassword,
-                new SqlParameter( "@LowerID", mLowerID));
+            TriResult result = IdLibrary.RunSqlNonQuery( myCmd, aConnection, aTrans, aDbName, aUserID, aPassword);
             if ( result == TriResult.FAIL)
-                logger.Error( "DeleteRecordByLowerId: RunSqlNonQuery failed");
-            logger.Trace( "DeleteRecordByLowerId: RunSql returned " + result);
+                logger.Error( "DeleteRecordByWhere: RunSqlNonQuery failed");
+            logger.Trace( "DeleteRecordByWhere: RunSql returned " + result);
             return result;
         }
 

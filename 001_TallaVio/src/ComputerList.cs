@@ -1115,14 +1115,13 @@ namespace TallaVio
             {
                 IdLibrary.TriResult success;
 
-                foreach (ComputerItem item in mTheList)
+                // Delete the items of the rows the clause selects
+                success = new ComputerItem().DeleteRecordByWhere("ComputerItem", aConnection, aTrans, aDbName, aUserID, aPassword,
+                    "UpperID IN (SELECT LowerID FROM " + aTableName + " WHERE " + aWhereClause + ")");
+                if (success == IdLibrary.TriResult.FAIL)
                 {
-                    success = item.DeleteRecordByLowerId("ComputerItem", aConnection, aTrans, aDbName, aUserID, aPassword);
-                    if (success == IdLibrary.TriResult.FAIL)
-                    {
-                        item.Logit(LogLevel.Error, "", "item.DeleteRecordByLowerId: Failed to delete:");
-                        return IdLibrary.TriResult.FAIL;
-                    }
+                    logger.Error("DeleteRecordByWhere: item.DeleteRecordByWhere failed");
+                    return IdLibrary.TriResult.FAIL;
                 }
 
                 String commandOne = "DELETE FROM " + aTableName + " WHERE ";

@@ -802,8 +802,7 @@ namespace TallaVio
 
 		/// <summary>
 		/// Offices are deleted before this row runs its DELETE, and a FAIL from them returns before
-		/// this row is touched. The offices are matched by this object's in-memory LowerID, not by
-		/// aWhereClause, so the clause should select the same row this object holds.
+		/// this row is touched. The offices are those of the rows aWhereClause selects.
 		/// </summary>
 		public IdLibrary.TriResult DeleteRecordByWhere(String aTableName, SqlConnection aConnection, SqlTransaction aTrans, String aDbName, String aUserID, String aPassword, String aWhereClause)
 		{
@@ -815,8 +814,9 @@ namespace TallaVio
 				//   have done this properly, and after the delete we have lost the subrecordIDs and might
 				//   never be able to delete them.
 				//
-				logger.Info("DeleteRecordByWhere:3: Calling mOffices.DeleteRecordByLowerId(OfficeList, aConnection, aTrans, aDbName, aUserID, aPassword)");
-				IdLibrary.TriResult triResult = mOffices.DeleteRecordByLowerId("OfficeList", aConnection, aTrans, aDbName, aUserID, aPassword);
+				String subWhereClause = "UpperID IN (SELECT LowerID FROM " + aTableName + " WHERE " + aWhereClause + ")";
+				logger.Info("DeleteRecordByWhere:3: Calling mOffices.DeleteRecordByWhere(OfficeList, aConnection, aTrans, aDbName, aUserID, aPassword, subWhereClause)");
+				IdLibrary.TriResult triResult = mOffices.DeleteRecordByWhere("OfficeList", aConnection, aTrans, aDbName, aUserID, aPassword, subWhereClause);
 				if (triResult == IdLibrary.TriResult.FAIL)
 				{
 					logger.Error("DeleteRecordByWhere: " + mOffices + ".DeleteRecord() failed");

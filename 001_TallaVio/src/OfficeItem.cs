@@ -764,25 +764,26 @@ namespace TallaVio
             {
                 TriResult lRes;
 
-                // Delete subrecords:
-                logger.Info("DeleteRecordByWhere:3: Calling mComputers.DeleteRecordByLowerId(ComputerList, aConnection, aTrans, aDbName, aUserID, aPassword)");
-                lRes = mComputers.DeleteRecordByLowerId("ComputerList", aConnection, aTrans, aDbName, aUserID, aPassword);
+                // Delete subrecords of the rows the clause selects:
+                String subWhereClause = "UpperID IN (SELECT LowerID FROM " + aTableName + " WHERE " + aWhereClause + ")";
+                logger.Info("DeleteRecordByWhere:3: Calling mComputers.DeleteRecordByWhere(ComputerList, aConnection, aTrans, aDbName, aUserID, aPassword, subWhereClause)");
+                lRes = mComputers.DeleteRecordByWhere("ComputerList", aConnection, aTrans, aDbName, aUserID, aPassword, subWhereClause);
                 if (lRes == TriResult.FAIL)
                 {
                     logger.Error("DeleteRecordByWhere: " + mComputers + ".DeleteRecord() failed");
                     return (TriResult.FAIL);
                 }
                 logger.Trace("DeleteRecordByWhere: " + mComputers + ".DeleteRecord() returned " + lRes);
-                logger.Info("DeleteRecordByWhere:3: Calling mPhones.DeleteRecordByLowerId(PhoneList, aConnection, aTrans, aDbName, aUserID, aPassword)");
-                lRes = mPhones.DeleteRecordByLowerId("PhoneList", aConnection, aTrans, aDbName, aUserID, aPassword);
+                logger.Info("DeleteRecordByWhere:3: Calling mPhones.DeleteRecordByWhere(PhoneList, aConnection, aTrans, aDbName, aUserID, aPassword, subWhereClause)");
+                lRes = mPhones.DeleteRecordByWhere("PhoneList", aConnection, aTrans, aDbName, aUserID, aPassword, subWhereClause);
                 if (lRes == TriResult.FAIL)
                 {
                     logger.Error("DeleteRecordByWhere: " + mPhones + ".DeleteRecord() failed");
                     return (TriResult.FAIL);
                 }
                 logger.Trace("DeleteRecordByWhere: " + mPhones + ".DeleteRecord() returned " + lRes);
-                logger.Info("DeleteRecordByWhere:3: Calling mOccupant.DeleteRecordByLowerId(PersonItem, aConnection, aTrans, aDbName, aUserID, aPassword)");
-                lRes = mOccupant.DeleteRecordByLowerId("PersonItem", aConnection, aTrans, aDbName, aUserID, aPassword);
+                logger.Info("DeleteRecordByWhere:3: Calling mOccupant.DeleteRecordByWhere(PersonItem, aConnection, aTrans, aDbName, aUserID, aPassword, subWhereClause)");
+                lRes = mOccupant.DeleteRecordByWhere("PersonItem", aConnection, aTrans, aDbName, aUserID, aPassword, subWhereClause);
                 if (lRes == TriResult.FAIL)
                 {
                     logger.Error("DeleteRecordByWhere: " + mOccupant + ".DeleteRecord() failed");

@@ -1062,14 +1062,13 @@ namespace TallaVio
             try
             {
                 TriResult rslt;
-                foreach (OfficeItem item in mTheList)
+                // Delete the items of the rows the clause selects
+                rslt = new OfficeItem().DeleteRecordByWhere("OfficeItem", aConnection, aTrans, aDbName, aUserID, aPassword,
+                    "UpperID IN (SELECT LowerID FROM " + aTableName + " WHERE " + aWhereClause + ")");
+                if (rslt == TriResult.FAIL)
                 {
-                    rslt = item.DeleteRecordByLowerId("OfficeItem", aConnection, aTrans, aDbName, aUserID, aPassword);
-                    if (rslt == TriResult.FAIL)
-                    {
-                        item.Logit(LogLevel.Error, "", "item.DeleteRecordByLowerId: Failed to delete:");
-                        return TriResult.FAIL;
-                    }
+                    logger.Error("DeleteRecordByWhere: item.DeleteRecordByWhere failed");
+                    return TriResult.FAIL;
                 }
 
                 // Delete master record

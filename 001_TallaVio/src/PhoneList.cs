@@ -845,15 +845,13 @@ namespace TallaVio
         {
             try
             {
-                // By doing deletion in item, we do it in reverse order
-                foreach (PhoneItem item in mTheList)
+                // Delete the items of the rows the clause selects
+                TriResult res = new PhoneItem().DeleteRecordByWhere("PhoneItem", aConnection, aTrans, aDbName, aUserID, aPassword,
+                    "UpperID IN (SELECT LowerID FROM " + aTableName + " WHERE " + aWhereClause + ")");
+                if (res == TriResult.FAIL)
                 {
-                    TriResult res = item.DeleteRecordByLowerId("PhoneItem", aConnection, aTrans, aDbName, aUserID, aPassword);
-                    if (res == TriResult.FAIL)
-                    {
-                        item.Logit(LogLevel.Error, "", "item.DeleteRecordByLowerId: Failed to delete:");
-                        return TriResult.FAIL;
-                    }
+                    logger.Error("DeleteRecordByWhere: item.DeleteRecordByWhere failed");
+                    return TriResult.FAIL;
                 }
 
                 String commandText = "DELETE FROM " + aTableName + " WHERE " + aWhereClause + ";";

@@ -45,6 +45,10 @@ namespace TallaVio.Tests
             Assert.Equal(TriResult.SUCCESS, floor.InsertRecord("FloorItem", db, "u", "p"));
             Assert.True(floor.UpdateSample());
             Assert.Equal(TriResult.SUCCESS, floor.UpdateRecordByLowerId("FloorItem", db, "u", "p"));
+            FloorItem other = FloorItem.BuildSample(Guid.NewGuid().ToString(), 2);
+            Assert.Equal(TriResult.SUCCESS, other.InsertRecord("FloorItem", db, "u", "p"));
+            Assert.Equal(TriResult.SUCCESS,
+                floor.DeleteRecordByWhere("FloorItem", db, "u", "p", "LowerID = '" + other.LowerIDValue + "'"));
 
             SqlConnection connection = IdLibrary.OpenDbConnection(null, db, "u", "p");
             FloorItem read = new FloorItem();
@@ -58,6 +62,12 @@ namespace TallaVio.Tests
             Assert.Equal(TriResult.NOTFOUND, new FloorItem(floor).SqlSelectByLowerId("FloorItem", connection));
             Assert.Equal(TriResult.NOTFOUND,
                 new OfficeItem().SqlSelectByWhere("OfficeItem", connection, "UpperID = '" + floor.OfficesValue.LowerIDValue + "'"));
+            foreach (String table in new String[] { "OfficeItem", "ComputerItem", "PhoneItem", "PersonItem" })
+            {
+                SqlDataReader rows = new SqlCommand("SELECT LowerID FROM " + table + ";", connection).ExecuteReader();
+                Assert.False(rows.Read(), table + " keeps rows of a deleted floor");
+                rows.Close();
+            }
             connection.Close();
             Assert.Equal(TriResult.SUCCESS, FloorItem.DropTable("FloorItem", db, "u", "p"));
         }
