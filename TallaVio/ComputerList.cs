@@ -195,7 +195,7 @@ namespace TallaVio
         {
             for (int idx = 0; idx < mTheList.Count; idx++)
             {
-                ComputerItem item = (ComputerItem)mTheList[idx];
+                ComputerItem item = mTheList[idx];
                 if (item.UpperIDValue == aValue)
                     return idx;
             }
@@ -226,7 +226,7 @@ namespace TallaVio
         {
             for (int idx = 0; idx < mTheList.Count; idx++)
             {
-                ComputerItem item = (ComputerItem)mTheList[idx];
+                ComputerItem item = mTheList[idx];
                 if (item.LowerIDValue == aValue)
                     return idx;
             }
@@ -257,7 +257,7 @@ namespace TallaVio
         {
             for (int idx = 0; idx < mTheList.Count; idx++)
             {
-                ComputerItem item = (ComputerItem)mTheList[idx];
+                ComputerItem item = mTheList[idx];
                 if (item.RamValue == aValue)
                     return idx;
             }
@@ -288,7 +288,7 @@ namespace TallaVio
         {
             for (int idx = 0; idx < mTheList.Count; idx++)
             {
-                ComputerItem item = (ComputerItem)mTheList[idx];
+                ComputerItem item = mTheList[idx];
                 if (item.CpuValue == aValue)
                     return idx;
             }
@@ -319,7 +319,7 @@ namespace TallaVio
         {
             for (int idx = 0; idx < mTheList.Count; idx++)
             {
-                ComputerItem item = (ComputerItem)mTheList[idx];
+                ComputerItem item = mTheList[idx];
                 if (item.OsVersionValue == aValue)
                     return idx;
             }
@@ -409,9 +409,9 @@ namespace TallaVio
             StringBuilder builder = new StringBuilder();
             builder.AppendLine();
             builder.AppendLine(aIndent + aHeader + " ComputerList. CurIdx=" + mCurIdx + ", item count=" + mTheList.Count + ":");
-            for (uint i = 0; i < mTheList.Count; i++)
+            for (int i = 0; i < mTheList.Count; i++)
             {
-                builder.AppendLine(mTheList[(int)i].LogitToString(aLevel, aIndent + "    ", "[" + i + "]:"));
+                builder.AppendLine(mTheList[i].LogitToString(aLevel, aIndent + "    ", "[" + i + "]:"));
             }
             builder.AppendLine(aIndent + "    mUpperID=" + mUpperID + ", mLowerID=" + mLowerID);
             builder.Append(aIndent + "End of ComputerList");
@@ -432,9 +432,9 @@ namespace TallaVio
             StringBuilder builder = new StringBuilder();
             builder.AppendLine();
             builder.AppendLine(aIndent + aHeader + " ComputerList. CurIdx=" + mCurIdx + ", item count=" + mTheList.Count + ":");
-            for (uint i = 0; i < mTheList.Count; i++)
+            for (int i = 0; i < mTheList.Count; i++)
             {
-                builder.AppendLine(mTheList[(int)i].LogitLToString(aLevel, aIndent + "    ", "[" + i + "]:"));
+                builder.AppendLine(mTheList[i].LogitLToString(aLevel, aIndent + "    ", "[" + i + "]:"));
             }
             builder.AppendLine(aIndent + "    mUpperID=" + mUpperID + ", mLowerID=" + mLowerID);
             builder.Append(aIndent + "End of ComputerList");

@@ -376,7 +376,7 @@ namespace TallaVio
 
         public static TriResult CreateTable(string aTableName)
         {
-            return (CreateTable(aTableName, (SqlConnection)null, (SqlTransaction)null, "OfficeDemo", "OfficeDemoUser", "DB_PASSWORD_PLACEHOLDER"));
+            return (CreateTable(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", "DB_PASSWORD_PLACEHOLDER"));
         } //OfficeItem:CreateTable:1:
 
         public static TriResult CreateTable(string aTableName, SqlConnection aConnection)
@@ -386,7 +386,7 @@ namespace TallaVio
                 logger.Error("CreateTable: Null connection not allowed");
                 return (TriResult.FAIL);
             }
-            return (CreateTable(aTableName, aConnection, (SqlTransaction)null, "OfficeDemo", "OfficeDemoUser", "DB_PASSWORD_PLACEHOLDER"));
+            return (CreateTable(aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", "DB_PASSWORD_PLACEHOLDER"));
         } //OfficeItem:CreateTable:2:
 
         public static TriResult CreateTable(string aTableName, SqlConnection aConnection, SqlTransaction aTrans)
@@ -406,7 +406,7 @@ namespace TallaVio
 
         public static TriResult CreateTable(string aTableName, string aDbName, string aUserID, string aPassword)
         {
-            return (CreateTable(aTableName, (SqlConnection)null, (SqlTransaction)null, aDbName, aUserID, aPassword));
+            return (CreateTable(aTableName, null, null, aDbName, aUserID, aPassword));
         } //OfficeItem:CreateTable:1:
 
         public static TriResult CreateTable(string aTableName, SqlConnection aConnection, SqlTransaction aTrans, string aDbName, string aUserID, string aPassword)
@@ -461,7 +461,7 @@ namespace TallaVio
 
         public static TriResult DropTable(string aTableName)
         {
-            return (DropTable(aTableName, (SqlConnection)null, (SqlTransaction)null, "OfficeDemo", "OfficeDemoUser", "DB_PASSWORD_PLACEHOLDER"));
+            return (DropTable(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", "DB_PASSWORD_PLACEHOLDER"));
         } //OfficeItem:DropTable:1:
 
         public static TriResult DropTable(string aTableName, SqlConnection aConnection)
@@ -471,7 +471,7 @@ namespace TallaVio
                 logger.Error("CreateTable: Null connection not allowed");
                 return (TriResult.FAIL);
             }
-            return (DropTable(aTableName, aConnection, (SqlTransaction)null, "OfficeDemo", "OfficeDemoUser", "DB_PASSWORD_PLACEHOLDER"));
+            return (DropTable(aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", "DB_PASSWORD_PLACEHOLDER"));
         } //OfficeItem:DropTable:2:
 
         public static TriResult DropTable(string aTableName, SqlConnection aConnection, SqlTransaction aTrans)
@@ -491,7 +491,7 @@ namespace TallaVio
 
         public static TriResult DropTable(string aTableName, string aDbName, string aUserID, string aPassword)
         {
-            return (DropTable(aTableName, (SqlConnection)null, (SqlTransaction)null, aDbName, aUserID, aPassword));
+            return (DropTable(aTableName, null, null, aDbName, aUserID, aPassword));
         } //OfficeItem:DropTable:4:
 
         public static TriResult DropTable(string aTableName, SqlConnection aConnection, SqlTransaction aTrans, string aDbName, string aUserID, string aPassword)
@@ -551,7 +551,7 @@ namespace TallaVio
 
         public TriResult InsertRecord(String aTableName)
         {
-            return (InsertRecord(aTableName, (SqlConnection)null, (SqlTransaction)null, "OfficeDemo", "OfficeDemoUser", "DB_PASSWORD_PLACEHOLDER"));
+            return (InsertRecord(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", "DB_PASSWORD_PLACEHOLDER"));
         } //OfficeItem:InsertRecord:1:
 
         public TriResult InsertRecord(String aTableName, SqlConnection aConnection)
@@ -561,7 +561,7 @@ namespace TallaVio
                 logger.Error("InsertRecord: Null connection not allowed");
                 return (TriResult.FAIL);
             }
-            return (InsertRecord(aTableName, aConnection, (SqlTransaction)null, "OfficeDemo", "OfficeDemoUser", "DB_PASSWORD_PLACEHOLDER"));
+            return (InsertRecord(aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", "DB_PASSWORD_PLACEHOLDER"));
         } //OfficeItem:InsertRecord:2:
 
         public TriResult InsertRecord(String aTableName, SqlConnection aConnection, SqlTransaction aTrans)
@@ -581,7 +581,7 @@ namespace TallaVio
 
         public TriResult InsertRecord(String aTableName, string aDbName, string aUserID, string aPassword)
         {
-            return (InsertRecord(aTableName, (SqlConnection)null, (SqlTransaction)null, aDbName, aUserID, aPassword));
+            return (InsertRecord(aTableName, null, null, aDbName, aUserID, aPassword));
         } //OfficeItem:InsertRecord:4:
 
         public TriResult InsertRecord(String aTableName, SqlConnection aConnection, SqlTransaction aTrans, string aDbName, string aUserID, string aPassword)
@@ -638,7 +638,7 @@ namespace TallaVio
 
         public TriResult UpdateRecordByLowerId(String aTableName)
         {
-            return (UpdateRecordByLowerId(aTableName, (SqlConnection)null, (SqlTransaction)null, "OfficeDemo", "OfficeDemoUser", "DB_PASSWORD_PLACEHOLDER"));
+            return (UpdateRecordByLowerId(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", "DB_PASSWORD_PLACEHOLDER"));
         } //OfficeItem:UpdateRecordByLowerId:1:
 
         public TriResult UpdateRecordByLowerId(String aTableName, SqlConnection aConnection)
@@ -648,7 +648,7 @@ namespace TallaVio
                 logger.Error("UpdateRecordByLowerId: Null connection not allowed");
                 return (TriResult.FAIL);
             }
-            return (UpdateRecordByLowerId(aTableName, aConnection, (SqlTransaction)null, "OfficeDemo", "OfficeDemoUser", "DB_PASSWORD_PLACEHOLDER"));
+            return (UpdateRecordByLowerId(aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", "DB_PASSWORD_PLACEHOLDER"));
         } //OfficeItem:UpdateRecordByLowerId:2:
 
         public TriResult UpdateRecordByLowerId(String aTableName, SqlConnection aConnection, SqlTransaction aTrans)
@@ -668,7 +668,7 @@ namespace TallaVio
 
         public TriResult UpdateRecordByLowerId(String aTableName, string aDbName, string aUserID, string aPassword)
         {
-            return (UpdateRecordByLowerId(aTableName, (SqlConnection)null, (SqlTransaction)null, aDbName, aUserID, aPassword));
+            return (UpdateRecordByLowerId(aTableName, null, null, aDbName, aUserID, aPassword));
         } //OfficeItem:UpdateRecordByLowerId:4:
 
         public TriResult UpdateRecordByLowerId(String aTableName, SqlConnection aConnection, SqlTransaction aTrans, string aDbName, string aUserID, string aPassword)
@@ -725,7 +725,7 @@ namespace TallaVio
 
         public TriResult DeleteRecordByWhere(String aTableName, String aWhereClause)
         {
-            return (DeleteRecordByWhere(aTableName, (SqlConnection) null, (SqlTransaction) null, "OfficeDemo", "OfficeDemoUser", "DB_PASSWORD_PLACEHOLDER", aWhereClause));
+            return (DeleteRecordByWhere(aTableName, null, null, "OfficeDemo", "OfficeDemoUser", "DB_PASSWORD_PLACEHOLDER", aWhereClause));
         } //OfficeItem:DeleteRecordByWhere:1:
 
         public TriResult DeleteRecordByWhere(String aTableName, SqlConnection aConnection, String aWhereClause)
@@ -735,7 +735,7 @@ namespace TallaVio
                 logger.Error("DeleteRecordByWhere: Null connection not allowed");
                 return (TriResult.FAIL);
             }
-            return (DeleteRecordByWhere(aTableName, aConnection, (SqlTransaction)null, "OfficeDemo", "OfficeDemoUser", "DB_PASSWORD_PLACEHOLDER", aWhereClause));
+            return (DeleteRecordByWhere(aTableName, aConnection, null, "OfficeDemo", "OfficeDemoUser", "DB_PASSWORD_PLACEHOLDER", aWhereClause));
         } //OfficeItem:DeleteRecordByWhere:2:
 
         public TriResult DeleteRecordByWhere(String aTableName, SqlConnection aConnection, SqlTransaction aTrans, String aWhereClause)
@@ -755,7 +755,7 @@ namespace TallaVio
 
         public TriResult DeleteRecordByWhere(String aTableName, string aDbName, string aUserID, string aPassword, String aWhereClause)
         {
-            return (DeleteRecordByWhere(aTableName, (SqlConnection) null, (SqlTransaction) null, aDbName, aUserID, aPassword, aWhereClause));
+            return (DeleteRecordByWhere(aTableName, null, null, aDbName, aUserID, aPassword, aWhereClause));
         } //OfficeItem:DeleteRecordByWhere:4:
 
         public TriResult DeleteRecordByWhere(String aTableName, SqlConnection aConnection, SqlTransaction aTrans, string aDbName, string aUserID, string aPassword, String aWhereClause)

@@ -412,8 +412,8 @@ namespace TallaVio
         public static TriResult CreateTable( string aTableName)
         {
             return CreateTable( aTableName,
-                (SqlConnection) null,
-                (SqlTransaction) null,
+                null,
+                null,
                 "OfficeDemo",
                 "OfficeDemoUser",
                 "<db-password>");
@@ -429,7 +429,7 @@ namespace TallaVio
             }
             return CreateTable( aTableName,
                 aConnection,
-                (SqlTransaction) null,
+                null,
                 "OfficeDemo",
                 "OfficeDemoUser",
                 "<db-password>");
@@ -465,8 +465,8 @@ namespace TallaVio
             string aPassword)
         {
             return CreateTable( aTableName,
-                (SqlConnection) null,
-                (SqlTransaction) null,
+                null,
+                null,
                 aDbName,
                 aUserID,
                 aPassword);
@@ -522,8 +522,8 @@ namespace TallaVio
         {
             return DropTable(
                 aTableName,
-                (SqlConnection) null,
-                (SqlTransaction) null,
+                null,
+                null,
                 "OfficeDemo",
                 "OfficeDemoUser",
                 "<db-password>");
@@ -541,7 +541,7 @@ namespace TallaVio
             return DropTable(
                 aTableName,
                 aConnection,
-                (SqlTransaction) null,
+                null,
                 "OfficeDemo",
                 "OfficeDemoUser",
                 "<db-password>");
@@ -581,8 +581,8 @@ namespace TallaVio
         {
             return DropTable(
                 aTableName,
-                (SqlConnection) null,
-                (SqlTransaction) null,
+                null,
+                null,
                 aDbName,
                 aUserID,
                 aPassword);
@@ -629,8 +629,8 @@ namespace TallaVio
         {
             return InsertRecord (
                 aTableName,
-                (SqlConnection) null,
-                (SqlTransaction) null,
+                null,
+                null,
                 "OfficeDemo",
                 "OfficeDemoUser",
                 "<db-password>");
@@ -647,7 +647,7 @@ namespace TallaVio
             return InsertRecord (
                 aTableName,
                 aConnection,
-                (SqlTransaction) null,
+                null,
                 "OfficeDemo",
                 "OfficeDemoUser",
                 "<db-password>");
@@ -682,8 +682,8 @@ namespace TallaVio
             string aPassword)
         {
             return InsertRecord( aTableName,
-                (SqlConnection) null,
-                (SqlTransaction) null,
+                null,
+                null,
                 aDbName,
                 aUserID,
                 aPassword);
@@ -752,8 +752,8 @@ namespace TallaVio
         public TriResult UpdateRecordByLowerId( string aTableName)
         {
             return UpdateRecordByLowerId ( aTableName,
-                (SqlConnection) null,
-                (SqlTransaction) null,
+                null,
+                null,
                 "OfficeDemo",
                 "OfficeDemoUser",
                 "<db-password>");
@@ -769,7 +769,7 @@ namespace TallaVio
             }
             return UpdateRecordByLowerId ( aTableName,
                 aConnection,
-                (SqlTransaction) null,
+                null,
                 "OfficeDemo",
                 "OfficeDemoUser",
                 "<db-password>");
@@ -803,8 +803,8 @@ namespace TallaVio
             string aPassword)
         {
             return UpdateRecordByLowerId( aTableName,
-                (SqlConnection) null,
-                (SqlTransaction) null,
+                null,
+                null,
                 aDbName,
                 aUserID,
                 aPassword);
@@ -868,8 +868,8 @@ namespace TallaVio
             string aWhereClause)
         {
             return DeleteRecordByWhere( aTableName,
-                (SqlConnection) null,
-                (SqlTransaction) null,
+                null,
+                null,
                 "OfficeDemo",
                 "OfficeDemoUser",
                 "<db-password>",
@@ -887,7 +887,7 @@ namespace TallaVio
             }
             return DeleteRecordByWhere( aTableName,
                 aConnection,
-                (SqlTransaction) null,
+                null,
                 "OfficeDemo",
                 "OfficeDemoUser",
                 "<db-password>",
@@ -925,8 +925,8 @@ namespace TallaVio
             string aWhereClause)
         {
             return DeleteRecordByWhere( aTableName,
-                (SqlConnection) null,
-                (SqlTransaction) null,
+                null,
+                null,
                 aDbName,
                 aUserID,
                 aPassword,
