@@ -546,7 +546,6 @@ namespace TallaVio
             String testFile = "testComputer.xml";
 
             /* Generated test list 1: 1 items. */
-            String upperID;
             ComputerItem item1;
             ComputerList list1;
 
@@ -566,7 +565,6 @@ namespace TallaVio
                 logger.Info("");
 
                 /* Build list 1. */
-                upperID = Guid.NewGuid().ToString();
                 list1 = new ComputerList("2c6b9478-ed34-41f1-99e5-15a61a5029f2", "3577517b-4933-4095-b157-68622d4aa198", new List<ComputerItem>(), 2);
                 String list1Lower = list1.LowerIDValue;
                 item1 = ComputerItem.BuildSample(list1Lower, 1);
@@ -574,7 +572,6 @@ namespace TallaVio
                 logger.Info("Tester:2: 1 item list string=[" + list1.ToString() + "]");
 
                 /* Second list. Select more random test values. */
-                upperID = Guid.NewGuid().ToString();
                 list2 = new ComputerList(list1);
                 list2.LowerIDValue = Guid.NewGuid().ToString();
                 String list2Lower = list2.LowerIDValue;

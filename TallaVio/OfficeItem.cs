@@ -369,9 +369,7 @@ namespace TallaVio
 
         public bool UpdateSample()
         {
-            bool iRes;
-            iRes = mComputers.UpdateSample();
-            return (iRes);
+            return (mComputers.UpdateSample());
         } //OfficeItem:UpdateSample()
 
         public static TriResult CreateTable(string aTableName)

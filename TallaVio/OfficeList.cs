@@ -505,7 +505,6 @@ namespace TallaVio
             try
             {
                 logger.Info("");
-                string upID = System.Guid.NewGuid().ToString();
                 list1 = new OfficeList("17ce41a9-2bad-4201-83c0-41fb109ab74a", "c4860f8f-40d4-4d96-b080-c967dc88890c", new List<OfficeItem>(), 2);
 
                 // add item to list
@@ -514,7 +513,6 @@ namespace TallaVio
                 list1.AddItem(item);
                 logger.Info("Tester:2: 1 item list string=[" + list1.ToString() + "]");
 
-                upID = System.Guid.NewGuid().ToString();
                 list2 = new OfficeList(list1);
                 list2.LowerIDValue = System.Guid.NewGuid().ToString();
 

@@ -202,7 +202,6 @@ namespace TallaVio
         public static bool Tester()
         {
         string xmlFile = "testPerson.xml";
-        Exception ex;
 
         logger.Info("");
         logger.Info("Tester:1:");
@@ -217,9 +216,8 @@ namespace TallaVio
         fi2 = new PersonItem(fi1);
         fi2.UpperIDValue = "152b232f-06d5-4d95-a0ba-dee335da9212";
         }
-        catch(Exception iex)
+        catch(Exception ex)
         {
-        ex = iex;
         logger.Error("Tester: Constructor test got ex: " + ex);
         return false;
         }
@@ -231,9 +229,8 @@ namespace TallaVio
         fi1.Logit(NLog.LogLevel.Info, "", "Tester: Logit without indent:");
         fi2.LogitL(NLog.LogLevel.Info, "   ", "Tester: LogitL with indent:");
         }
-        catch(Exception iex)
+        catch(Exception ex)
         {
-        ex = iex;
         logger.Error("Tester: Logit test got ex: " + ex);
         return false;
         }
@@ -255,9 +252,8 @@ namespace TallaVio
             }
         fi0.Logit(NLog.LogLevel.Info, "", "Tester: Read " + xmlFile + ":");
         }
-        catch(Exception iex)
+        catch(Exception ex)
         {
-        ex = iex;
         logger.Error("Tester: Read/Write test got ex: " + ex);
         return false;
         }
@@ -781,7 +777,6 @@ namespace TallaVio
 
         public static bool TestDatabase(bool aDeleteAtEnd, string aDbName, string aUserID, string aPassword)
         {
-        Exception ex;
         SqlConnection myConnection = null;
         SqlTransaction myTrans = null;
         IdLibrary.TriResult testResult;
@@ -796,9 +791,8 @@ namespace TallaVio
         fi1 = BuildSample(su1,1);
         fi1.Logit(NLog.LogLevel.Info, "", "TestDatabase: Sample record:");
         }
-        catch(Exception iex1)
+        catch(Exception ex)
         {
-        ex = iex1;
         logger.Error("TestDatabase: Build sample record test got ex: " + ex);
         return false;
         }
@@ -814,9 +808,8 @@ namespace TallaVio
             return false;
             }
         }
-        catch(Exception iex)
+        catch(Exception ex)
         {
-        ex = iex;
         logger.Error("TestDatabase: Open test got ex: " + ex);
         return false;
         }
@@ -834,9 +827,8 @@ namespace TallaVio
         myTrans.Commit();
         myTrans = null;
         }
-        catch(Exception iex)
+        catch(Exception ex)
         {
-        ex = iex;
         logger.Error("TestDatabase: DropTable test got ex: " + ex);
         if (myTrans != null)
             {
@@ -866,9 +858,8 @@ namespace TallaVio
         myTrans.Commit();
         myTrans = null;
         }
-        catch(Exception iex)
+        catch(Exception ex)
         {
-        ex = iex;
         logger.Error("TestDatabase: CreateTable test got ex: " + ex);
         if (myTrans != null)
             {
@@ -921,9 +912,8 @@ namespace TallaVio
             }
         fl0.Logit(NLog.LogLevel.Info, "", "TestDatabase: After insert:");
         }
-        catch(Exception iex)
+        catch(Exception ex)
         {
-        ex = iex;
         logger.Error("TestDatabase: InsertRecord test got ex: " + ex);
         if (myTrans != null)
             {
@@ -971,9 +961,8 @@ namespace TallaVio
             }
         fl0.Logit(NLog.LogLevel.Info, "", "TestDatabase: After update:");
         }
-        catch(Exception iex)
+        catch(Exception ex)
         {
-        ex = iex;
         logger.Error("TestDatabase: UpdateRecord test got ex: " + ex);
         if (myTrans != null)
             {
@@ -1045,9 +1034,9 @@ namespace TallaVio
             }
         return true;
         }
-        catch(Exception iex)
+        catch(Exception ex)
         {
-        logger.Error("TestDatabaseFinalRecordDelete: DeleteRecordByWhere test got ex: " + iex);
+        logger.Error("TestDatabaseFinalRecordDelete: DeleteRecordByWhere test got ex: " + ex);
         if (myTrans != null)
             {
             myTrans.Rollback();
@@ -1084,9 +1073,9 @@ namespace TallaVio
         myTrans = null;
         return true;
         }
-        catch(Exception iex)
+        catch(Exception ex)
         {
-        logger.Error("TestDatabaseDropTable: got ex: " + iex);
+        logger.Error("TestDatabaseDropTable: got ex: " + ex);
         if (myTrans != null)
             {
             myTrans.Rollback();

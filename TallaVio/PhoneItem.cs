@@ -1383,7 +1383,6 @@ namespace TallaVio
             string whereClause)
         {
             TriResult result;
-            String t2 = "PhoneItem";
             PhoneItem fi2;
 
             SqlTransaction myTransaction = null;
@@ -1392,7 +1391,7 @@ namespace TallaVio
             try
             {
                 myTransaction = myConnection.BeginTransaction();
-                result = fi1.DeleteRecordByWhere( t2, myConnection, myTransaction, whereClause);
+                result = fi1.DeleteRecordByWhere( "PhoneItem", myConnection, myTransaction, whereClause);
                 if ( result != TriResult.SUCCESS)
                 {
                     logger.Info( "TestDatabaseFinalTableDelete: Delete record for 'PhoneItem' failed (Cnt=" + result + ")");

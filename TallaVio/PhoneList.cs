@@ -380,8 +380,6 @@ namespace TallaVio
             try
             {
                 logger.Info("");
-                string xx;
-                xx = Guid.NewGuid().ToString();
                 list1 = new PhoneList("6384eb10-7990-47b4-a576-c8cd1b721e1a"
                     , "e9a69927-301c-4f67-84a8-733359c93c7c", new List<PhoneItem>(), 2);
                 string lowerID = list1.LowerIDValue;
@@ -402,8 +400,6 @@ namespace TallaVio
             PhoneList list2;
             try
             {
-                string xx;
-                xx = Guid.NewGuid().ToString();
                 list2 = new PhoneList(list1);
                 list2.LowerIDValue = Guid.NewGuid().ToString();
                 string lowerID = list2.LowerIDValue;
