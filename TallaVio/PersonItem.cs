@@ -205,14 +205,14 @@ namespace TallaVio
 
         logger.Info("");
         logger.Info("Tester:1:");
-        string su1 = System.Guid.NewGuid().ToString();
+        string upperValue = System.Guid.NewGuid().ToString();
         PersonItem fi0; 
         PersonItem fi1;
         PersonItem fi2;
         try
         {
         fi0 = new PersonItem();
-        fi1 = BuildSample(su1,1);
+        fi1 = BuildSample(upperValue,1);
         fi2 = new PersonItem(fi1);
         fi2.UpperIDValue = "152b232f-06d5-4d95-a0ba-dee335da9212";
         }
@@ -267,42 +267,42 @@ namespace TallaVio
         public static PersonItem BuildSample(string aUpperValue, int aValue)
         {
         logger.Info("BuildSample: aUpperValue='" + aUpperValue + "'");
-        string su1 = System.Guid.NewGuid().ToString();
-        string us1;
-        string un1;
-        string cn1;
-        string fid1;
+        string lowerValue = System.Guid.NewGuid().ToString();
+        string lUpperID;
+        string lLowerID;
+        string lName;
+        string lEmployeeID;
         if (aValue == 1)
             {
-            us1 = "08ac8349-808b-4afd-bacc-b02a20b65018";
-            un1 = "726794d1-b9dc-4093-b7af-2423ecb29475";
-            cn1 = "aaa";
-            fid1 = "aaa";
-            PersonItem fi1 = new PersonItem(us1, un1, cn1, fid1);
+            lUpperID = "08ac8349-808b-4afd-bacc-b02a20b65018";
+            lLowerID = "726794d1-b9dc-4093-b7af-2423ecb29475";
+            lName = "aaa";
+            lEmployeeID = "aaa";
+            PersonItem fi1 = new PersonItem(lUpperID, lLowerID, lName, lEmployeeID);
             fi1.UpperIDValue = aUpperValue;
-            fi1.LowerIDValue = su1;
+            fi1.LowerIDValue = lowerValue;
             return fi1;
             }
         if (aValue == 2)
             {
-            us1 = "124b3cb8-c48b-43ca-9583-9f65e5038598";
-            un1 = "4a1fe944-3b33-48c9-addd-8b2ab71b88d6";
-            cn1 = "bbb";
-            fid1 = "bbb";
-            PersonItem fi1 = new PersonItem(us1, un1, cn1, fid1);
+            lUpperID = "124b3cb8-c48b-43ca-9583-9f65e5038598";
+            lLowerID = "4a1fe944-3b33-48c9-addd-8b2ab71b88d6";
+            lName = "bbb";
+            lEmployeeID = "bbb";
+            PersonItem fi1 = new PersonItem(lUpperID, lLowerID, lName, lEmployeeID);
             fi1.UpperIDValue = aUpperValue;
-            fi1.LowerIDValue = su1;
+            fi1.LowerIDValue = lowerValue;
             return fi1;
             }
         if (aValue == 3)
             {
-            us1 = "02b4dabb-72c8-4bbc-abfe-004db92768b4";
-            un1 = "15061e22-7920-4cc1-9cd4-6076f9626e5f";
-            cn1 = "ccc";
-            fid1 = "ccc";
-            PersonItem fi1 = new PersonItem(us1, un1, cn1, fid1);
+            lUpperID = "02b4dabb-72c8-4bbc-abfe-004db92768b4";
+            lLowerID = "15061e22-7920-4cc1-9cd4-6076f9626e5f";
+            lName = "ccc";
+            lEmployeeID = "ccc";
+            PersonItem fi1 = new PersonItem(lUpperID, lLowerID, lName, lEmployeeID);
             fi1.UpperIDValue = aUpperValue;
-            fi1.LowerIDValue = su1;
+            fi1.LowerIDValue = lowerValue;
             return fi1;
             }
         PersonItem fi2 = new PersonItem("00000000-0000-0000-0000-000000000000","00000000-0000-0000-0000-000000000000","unused","unused");
@@ -783,12 +783,12 @@ namespace TallaVio
 
         logger.Info("");
         logger.Info("TestDatabase:1:");
-        string su1 = System.Guid.NewGuid().ToString();
+        string upperValue = System.Guid.NewGuid().ToString();
         PersonItem fi1;
 
         try
         {
-        fi1 = BuildSample(su1,1);
+        fi1 = BuildSample(upperValue,1);
         fi1.Logit(NLog.LogLevel.Info, "", "TestDatabase: Sample record:");
         }
         catch(Exception ex)
@@ -874,9 +874,9 @@ namespace TallaVio
         try
         {
         // check first!
-        PersonItem fl0 = new PersonItem();
-        fl0.mLowerID = fi1.mLowerID;
-        testResult = fl0.SqlSelectByLowerId("PersonItem",myConnection);
+        PersonItem fi2 = new PersonItem();
+        fi2.mLowerID = fi1.mLowerID;
+        testResult = fi2.SqlSelectByLowerId("PersonItem",myConnection);
         logger.Info("TestDatabase:5.1: SqlSelectByLowerId returned " + testResult);
         if (testResult != IdLibrary.TriResult.NOTFOUND)
             {
@@ -901,16 +901,16 @@ namespace TallaVio
         myTrans = null;
 
 	// read it to make sure data went in match.
-        fl0 = new PersonItem();
-        fl0.mLowerID = fi1.mLowerID;
-        testResult = fl0.SqlSelectByLowerId("PersonItem",myConnection);
+        fi2 = new PersonItem();
+        fi2.mLowerID = fi1.mLowerID;
+        testResult = fi2.SqlSelectByLowerId("PersonItem",myConnection);
         if (testResult != IdLibrary.TriResult.SUCCESS)
             {
             logger.Info("TestDatabase:5.4: Failed to get " + fi1.mLowerID + " record from db.");
             myConnection.Close();
             return false;
             }
-        fl0.Logit(NLog.LogLevel.Info, "", "TestDatabase: After insert:");
+        fi2.Logit(NLog.LogLevel.Info, "", "TestDatabase: After insert:");
         }
         catch(Exception ex)
         {
@@ -950,16 +950,16 @@ namespace TallaVio
         myTrans = null;
 
 	// read it to make sure data went in match.
-        PersonItem fl0 = new PersonItem();
-        fl0.mLowerID = fi1.mLowerID;
-        testResult = fl0.SqlSelectByWhere("PersonItem", myConnection, testWhere);
+        PersonItem fi2 = new PersonItem();
+        fi2.mLowerID = fi1.mLowerID;
+        testResult = fi2.SqlSelectByWhere("PersonItem", myConnection, testWhere);
         if (testResult != IdLibrary.TriResult.SUCCESS)
             {
             logger.Info("TestDatabase:6.4: Failed to get " + fi1.mLowerID + " record from db.");
             myConnection.Close();
             return false;
             }
-        fl0.Logit(NLog.LogLevel.Info, "", "TestDatabase: After update:");
+        fi2.Logit(NLog.LogLevel.Info, "", "TestDatabase: After update:");
         }
         catch(Exception ex)
         {
@@ -1023,13 +1023,13 @@ namespace TallaVio
 
         // Verify that it's not there anymore
 
-        PersonItem fl0 = new PersonItem();
-        fl0.mLowerID = fi1.mLowerID;
+        PersonItem fi2 = new PersonItem();
+        fi2.mLowerID = fi1.mLowerID;
 
-        testResult = fl0.SqlSelectByWhere("PersonItem", myConnection, whereClause);
+        testResult = fi2.SqlSelectByWhere("PersonItem", myConnection, whereClause);
         if (testResult != IdLibrary.TriResult.NOTFOUND)
             {
-            fl0.Logit(NLog.LogLevel.Error, "", "TestDatabaseFinalRecordDelete: Record was supposed to be deleted:");
+            fi2.Logit(NLog.LogLevel.Error, "", "TestDatabaseFinalRecordDelete: Record was supposed to be deleted:");
             return false;
             }
         return true;
