@@ -662,32 +662,32 @@ namespace TallaVio
         static public ComputerList BuildSample(String aUpperID, int aValue)
         {
             ComputerItem item;
-            ComputerList aList = new ComputerList("8eae6d68-d5c1-4d3c-8d73-07e8c020b6c3", "0075fc6f-6bb3-403d-9342-c388fdaeec38", new List<ComputerItem>(), 1);
-            aList.UpperIDValue = aUpperID;
-            aList.LowerIDValue = Guid.NewGuid().ToString();
+            ComputerList sample = new ComputerList("8eae6d68-d5c1-4d3c-8d73-07e8c020b6c3", "0075fc6f-6bb3-403d-9342-c388fdaeec38", new List<ComputerItem>(), 1);
+            sample.UpperIDValue = aUpperID;
+            sample.LowerIDValue = Guid.NewGuid().ToString();
 
             if (aValue > 0 && aValue < 4)
             {
-                item = ComputerItem.BuildSample(aList.LowerIDValue, aValue);
-                aList.AddItem(item);
-                item = ComputerItem.BuildSample(aList.LowerIDValue, aValue);
-                aList.AddItem(item);
-                item = ComputerItem.BuildSample(aList.LowerIDValue, aValue);
+                item = ComputerItem.BuildSample(sample.LowerIDValue, aValue);
+                sample.AddItem(item);
+                item = ComputerItem.BuildSample(sample.LowerIDValue, aValue);
+                sample.AddItem(item);
+                item = ComputerItem.BuildSample(sample.LowerIDValue, aValue);
 
-                aList.AddItem(item);
+                sample.AddItem(item);
             }
             else
             {
-                item = ComputerItem.BuildSample(aList.LowerIDValue, -1);
-                aList.AddItem(item);
+                item = ComputerItem.BuildSample(sample.LowerIDValue, -1);
+                sample.AddItem(item);
 
-                item = ComputerItem.BuildSample(aList.LowerIDValue, -1);
-                aList.AddItem(item);
+                item = ComputerItem.BuildSample(sample.LowerIDValue, -1);
+                sample.AddItem(item);
 
-                item = ComputerItem.BuildSample(aList.LowerIDValue, -1);
-                aList.AddItem(item);
+                item = ComputerItem.BuildSample(sample.LowerIDValue, -1);
+                sample.AddItem(item);
             }
-            return aList;
+            return sample;
         }
 
         /**
@@ -757,22 +757,22 @@ namespace TallaVio
         {
             try
             {
-                IdLibrary.TriResult success;
+                IdLibrary.TriResult result;
                 String commandOne = "CREATE TABLE " + aTableName + "(";
                 String commandTwo = "UpperID UNIQUEIDENTIFIER DEFAULT NEWID(), LowerID UNIQUEIDENTIFIER DEFAULT NEWID(), CurIdx int";
                 String commandThree = ")";
                 String commandFull = commandOne + commandTwo + commandThree;
 
-                success = IdLibrary.RunSqlNonQuery(commandFull, aConnection, aTrans, aDbName, aUserID, aPassword);
-                logger.Trace("CreateTable: RunSql returned " + success);
-                if (success == IdLibrary.TriResult.FAIL)
-                     return success;
+                result = IdLibrary.RunSqlNonQuery(commandFull, aConnection, aTrans, aDbName, aUserID, aPassword);
+                logger.Trace("CreateTable: RunSql returned " + result);
+                if (result == IdLibrary.TriResult.FAIL)
+                     return result;
 
-                success = ComputerItem.CreateTable("ComputerItem", aConnection, aTrans, aDbName, aUserID, aPassword);
-                if (success == IdLibrary.TriResult.FAIL)
+                result = ComputerItem.CreateTable("ComputerItem", aConnection, aTrans, aDbName, aUserID, aPassword);
+                if (result == IdLibrary.TriResult.FAIL)
                     return IdLibrary.TriResult.FAIL;
 
-                return success;
+                return result;
             }
             catch (Exception ex)
             {
@@ -827,19 +827,19 @@ namespace TallaVio
         {
             try
             {
-                IdLibrary.TriResult success;
+                IdLibrary.TriResult result;
                 String commandFull = "DROP TABLE dbo." + aTableName;
 
-                success = IdLibrary.RunSqlNonQuery(commandFull,aConnection, aTrans, aDbName, aUserID, aPassword);
-                logger.Trace("DropTable: RunSql returned " + success);
-                if (success == IdLibrary.TriResult.FAIL)
-                     return success;
+                result = IdLibrary.RunSqlNonQuery(commandFull,aConnection, aTrans, aDbName, aUserID, aPassword);
+                logger.Trace("DropTable: RunSql returned " + result);
+                if (result == IdLibrary.TriResult.FAIL)
+                     return result;
 
-                success = ComputerItem.DropTable("ComputerItem", aConnection, aTrans, aDbName, aUserID, aPassword);
-                if (success == IdLibrary.TriResult.FAIL)
+                result = ComputerItem.DropTable("ComputerItem", aConnection, aTrans, aDbName, aUserID, aPassword);
+                if (result == IdLibrary.TriResult.FAIL)
                     return IdLibrary.TriResult.FAIL;
 
-                return success;
+                return result;
             }
             catch (Exception ex)
             {
@@ -895,33 +895,33 @@ namespace TallaVio
         {
             try
             {
-                IdLibrary.TriResult success;
+                IdLibrary.TriResult result;
                 String commandOne = "INSERT INTO " + aTableName + " (";
                 String commandTwo = "UpperID, LowerID, CurIdx";
                 String commandThree = ") Values (";
-                String commandFouThru = "'" + SqlEscape(mUpperID) + "', '" + SqlEscape(mLowerID) + "', " + mCurIdx;
+                String commandFour = "'" + SqlEscape(mUpperID) + "', '" + SqlEscape(mLowerID) + "', " + mCurIdx;
                 String commandFive = ");";
-                String commandFull = commandOne + commandTwo + commandThree + commandFouThru + commandFive;
+                String commandFull = commandOne + commandTwo + commandThree + commandFour + commandFive;
 
-                success = IdLibrary.RunSqlNonQuery(commandFull, aConnection, aTrans, aDbName, aUserID, aPassword);
-                logger.Info("InsertRecord:2: RunSqlNonQuery returned " + success);
-                if (success == IdLibrary.TriResult.FAIL)
+                result = IdLibrary.RunSqlNonQuery(commandFull, aConnection, aTrans, aDbName, aUserID, aPassword);
+                logger.Info("InsertRecord:2: RunSqlNonQuery returned " + result);
+                if (result == IdLibrary.TriResult.FAIL)
                 {
                     logger.Error("InsertRecord: SQL INSERT command failed");
-                    return success;
+                    return result;
                 }
 
                 foreach (ComputerItem item in mTheList)
                 {
-                    success = item.InsertRecord("ComputerItem", aConnection, aTrans, aDbName, aUserID, aPassword);
-                    if (success == IdLibrary.TriResult.FAIL)
+                    result = item.InsertRecord("ComputerItem", aConnection, aTrans, aDbName, aUserID, aPassword);
+                    if (result == IdLibrary.TriResult.FAIL)
                     {
                         item.Logit(LogLevel.Error, "", "item.InsertRecord: Failed to insert:");
-                        return success;
+                        return result;
                     }
                 }
 
-                return success;
+                return result;
             }
             catch (Exception ex)
             {
@@ -978,7 +978,7 @@ namespace TallaVio
         {
             try
             {
-                IdLibrary.TriResult success;
+                IdLibrary.TriResult result;
                 String commandOne = "UPDATE " + aTableName + " SET ";
                 String commandTwo = "UpperID = '" + SqlEscape(mUpperID) + "', LowerID = '" + SqlEscape(mLowerID) + "', CurIdx = " + mCurIdx;
                 String commandThree = " WHERE LowerID =";
@@ -987,25 +987,25 @@ namespace TallaVio
                 String commandFull = commandOne + commandTwo + commandThree + commandFour + commandFive;
 
 
-                success = IdLibrary.RunSqlNonQuery(commandFull, aConnection, aTrans, aDbName, aUserID, aPassword);
-                logger.Info("UpdateRecordByLowerId:2: RunSqlNonQuery returned " + success);
-                if (success == IdLibrary.TriResult.FAIL)
+                result = IdLibrary.RunSqlNonQuery(commandFull, aConnection, aTrans, aDbName, aUserID, aPassword);
+                logger.Info("UpdateRecordByLowerId:2: RunSqlNonQuery returned " + result);
+                if (result == IdLibrary.TriResult.FAIL)
                 {
                     logger.Error("UpdateRecordByLowerId: SQL UPDATE command failed");
-                    return success;
+                    return result;
                 }
 
                 foreach (ComputerItem item in mTheList)
                 {
-                    success = item.UpdateRecordByLowerId("ComputerItem", aConnection, aTrans, aDbName, aUserID, aPassword);
-                    if (success == IdLibrary.TriResult.FAIL)
+                    result = item.UpdateRecordByLowerId("ComputerItem", aConnection, aTrans, aDbName, aUserID, aPassword);
+                    if (result == IdLibrary.TriResult.FAIL)
                     {
                         item.Logit(LogLevel.Error, "", "item.UpdateRecordByLowerId: Failed to insert:");
-                        return success;
+                        return result;
                     }
                 }
 
-                return success;
+                return result;
             }
             catch (Exception ex)
             {
@@ -1110,12 +1110,12 @@ namespace TallaVio
         {
             try
             {
-                IdLibrary.TriResult success;
+                IdLibrary.TriResult result;
 
                 // Delete the items of the rows the clause selects
-                success = new ComputerItem().DeleteRecordByWhere("ComputerItem", aConnection, aTrans, aDbName, aUserID, aPassword,
+                result = new ComputerItem().DeleteRecordByWhere("ComputerItem", aConnection, aTrans, aDbName, aUserID, aPassword,
                     "UpperID IN (SELECT LowerID FROM " + aTableName + " WHERE " + aWhereClause + ")");
-                if (success == IdLibrary.TriResult.FAIL)
+                if (result == IdLibrary.TriResult.FAIL)
                 {
                     logger.Error("DeleteRecordByWhere: item.DeleteRecordByWhere failed");
                     return IdLibrary.TriResult.FAIL;
@@ -1123,15 +1123,15 @@ namespace TallaVio
 
                 String commandOne = "DELETE FROM " + aTableName + " WHERE ";
                 String commandFull = commandOne + aWhereClause + ";";
-                success = IdLibrary.RunSqlNonQuery(commandFull, aConnection, aTrans, aDbName, aUserID, aPassword);
-                if (success == IdLibrary.TriResult.FAIL)
+                result = IdLibrary.RunSqlNonQuery(commandFull, aConnection, aTrans, aDbName, aUserID, aPassword);
+                if (result == IdLibrary.TriResult.FAIL)
                 {
                     logger.Error("DeleteRecordByWhere: RunSqlNonQuery failed");
                     return IdLibrary.TriResult.FAIL;
                 }
 
-                logger.Trace("DeleteRecordByWhere: RunSql returned " + success);
-                return success;
+                logger.Trace("DeleteRecordByWhere: RunSql returned " + result);
+                return result;
             }
             catch (Exception ex)
             {
@@ -1177,7 +1177,7 @@ namespace TallaVio
          */
         public IdLibrary.TriResult SqlRead(SqlDataReader myReader)
         {
-            IdLibrary.TriResult success = IdLibrary.TriResult.SUCCESS;
+            IdLibrary.TriResult result = IdLibrary.TriResult.SUCCESS;
             try
             {
                 bool rdrResult = myReader.Read();
@@ -1190,7 +1190,7 @@ namespace TallaVio
                 mTheList = new List<ComputerItem>();
                 mCurIdx = myReader.GetInt32(2);
 
-                return success;
+                return result;
             }
             catch (Exception ex)
             {
@@ -1256,7 +1256,7 @@ namespace TallaVio
         {
             /* Select the database. */
             SqlDataReader myReader = null;
-            IdLibrary.TriResult success = IdLibrary.TriResult.SUCCESS;
+            IdLibrary.TriResult result = IdLibrary.TriResult.SUCCESS;
 
             try
             {
@@ -1274,25 +1274,25 @@ namespace TallaVio
 
                 while (true)
                 {
-                    success = item.SqlRead(myReader);
-                    if (success == IdLibrary.TriResult.FAIL)
+                    result = item.SqlRead(myReader);
+                    if (result == IdLibrary.TriResult.FAIL)
                     {
                         logger.Info("SqlSelectSubrecords: SqlRead() failed");
                         if (myReader != null && !myReader.IsClosed)
                             myReader.Close();
                         return IdLibrary.TriResult.FAIL;
                     }
-                    if (success == IdLibrary.TriResult.NOTFOUND)
+                    if (result == IdLibrary.TriResult.NOTFOUND)
                     {
                         if (mTheList.Count > 0)
-                            success = IdLibrary.TriResult.SUCCESS;
+                            result = IdLibrary.TriResult.SUCCESS;
                         else
-                            success = IdLibrary.TriResult.NOTFOUND;
+                            result = IdLibrary.TriResult.NOTFOUND;
                         break;
                     }
 
                     mTheList.Add(new ComputerItem(item));
-                    success = IdLibrary.TriResult.SUCCESS;
+                    result = IdLibrary.TriResult.SUCCESS;
                 }
 
                 if (myReader != null && !myReader.IsClosed)
@@ -1304,7 +1304,7 @@ namespace TallaVio
                         return IdLibrary.TriResult.FAIL;
                 }
 
-                return success;
+                return result;
             }
             catch (Exception ex)
             {
@@ -1414,7 +1414,7 @@ namespace TallaVio
                     myConnection.Close();
                     return false;
                 }
-                logger.Info("TestDatabase: Create of 'ComputerList' success");
+                logger.Info("TestDatabase: Create of 'ComputerList' result");
             }
             catch (Exception ex)
             {

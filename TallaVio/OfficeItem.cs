@@ -255,7 +255,7 @@ namespace TallaVio
         public static bool Tester()
         {
             String fileName = "testOffice.xml";
-            bool iErr;
+            bool isGood;
             OfficeItem fi1, fi2, fi3;
             String upperValue = Guid.NewGuid().ToString();
             logger.Info("");
@@ -293,14 +293,14 @@ namespace TallaVio
             try
             {
                 logger.Info("");
-                iErr = fi2.WriteFile(fileName);
-                if (iErr == false)
+                isGood = fi2.WriteFile(fileName);
+                if (isGood == false)
                 {
                     logger.Info("Tester: WriteFile(" + fileName + ") failed, returning false");
                     return (false);
                 }
-                iErr = fi1.ReadFile(fileName);
-                if (iErr == false)
+                isGood = fi1.ReadFile(fileName);
+                if (isGood == false)
                 {
                     logger.Info("Tester: Read " + fileName + " failed, returning false");
                     return (false);
@@ -320,47 +320,47 @@ namespace TallaVio
         public static OfficeItem BuildSample(string aUpperValue, int aValue)
         {
             logger.Info("BuildSample: aUpperValue='" + aUpperValue + "'");
-            String upperValue = Guid.NewGuid().ToString();
+            String lowerValue = Guid.NewGuid().ToString();
             if (aValue == 1)
             {
                 String lUpperID = "07e538a6-3f11-4216-b67f-952a41fdfab0";
                 String lLowerID = "681f3cea-dc7c-4926-8d97-4c39d668c5be";
-                ComputerList lComputers = new ComputerList(ComputerList.BuildSample(upperValue, aValue));
-                PhoneList lPhones = new PhoneList(PhoneList.BuildSample(upperValue, aValue));
-                PersonItem lOccupant = new PersonItem(PersonItem.BuildSample(upperValue, aValue));
+                ComputerList lComputers = new ComputerList(ComputerList.BuildSample(lowerValue, aValue));
+                PhoneList lPhones = new PhoneList(PhoneList.BuildSample(lowerValue, aValue));
+                PersonItem lOccupant = new PersonItem(PersonItem.BuildSample(lowerValue, aValue));
                 String lRoomNumber = "aaa";
 
                 OfficeItem newItem = new OfficeItem(lUpperID, lLowerID, lComputers, lPhones, lOccupant, lRoomNumber);
                 newItem.UpperIDValue = aUpperValue;
-                newItem.LowerIDValue = upperValue;
+                newItem.LowerIDValue = lowerValue;
                 return (newItem);
             }
             if (aValue == 2)
             {
                 String lUpperID = "faf7d4fa-21ec-42f4-a734-02c6df479a6a";
                 String lLowerID = "33a16121-37a8-46db-a6e8-3da9403910c9";
-                ComputerList lComputers = new ComputerList(ComputerList.BuildSample(upperValue, aValue));
-                PhoneList lPhones = new PhoneList(PhoneList.BuildSample(upperValue, aValue));
-                PersonItem lOccupant = new PersonItem(PersonItem.BuildSample(upperValue, aValue));
+                ComputerList lComputers = new ComputerList(ComputerList.BuildSample(lowerValue, aValue));
+                PhoneList lPhones = new PhoneList(PhoneList.BuildSample(lowerValue, aValue));
+                PersonItem lOccupant = new PersonItem(PersonItem.BuildSample(lowerValue, aValue));
                 String lRoomNumber = "bbb";
 
                 OfficeItem newItem = new OfficeItem(lUpperID, lLowerID, lComputers, lPhones, lOccupant, lRoomNumber);
                 newItem.UpperIDValue = aUpperValue;
-                newItem.LowerIDValue = upperValue;
+                newItem.LowerIDValue = lowerValue;
                 return (newItem);
             }
             if (aValue == 3)
             {
                 String lUpperID = "aff7f2f9-8716-4576-9c2c-2c2ed04260ed";
                 String lLowerID = "def098f7-af00-484c-94b2-10ce9c47a2ef";
-                ComputerList lComputers = new ComputerList(ComputerList.BuildSample(upperValue, aValue));
-                PhoneList lPhones = new PhoneList(PhoneList.BuildSample(upperValue, aValue));
-                PersonItem lOccupant = new PersonItem(PersonItem.BuildSample(upperValue, aValue));
+                ComputerList lComputers = new ComputerList(ComputerList.BuildSample(lowerValue, aValue));
+                PhoneList lPhones = new PhoneList(PhoneList.BuildSample(lowerValue, aValue));
+                PersonItem lOccupant = new PersonItem(PersonItem.BuildSample(lowerValue, aValue));
                 String lRoomNumber = "ccc";
 
                 OfficeItem newItem = new OfficeItem(lUpperID, lLowerID, lComputers, lPhones, lOccupant, lRoomNumber);
                 newItem.UpperIDValue = aUpperValue;
-                newItem.LowerIDValue = upperValue;
+                newItem.LowerIDValue = lowerValue;
                 return (newItem);
             }
             return (new OfficeItem("00000000-0000-0000-0000-000000000000", "00000000-0000-0000-0000-000000000000", 

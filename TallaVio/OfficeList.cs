@@ -481,8 +481,8 @@ namespace TallaVio
                 System.IO.StreamReader fr = new System.IO.StreamReader(fileName);
                 string xml = fr.ReadToEnd();
                 fr.Close();
-                OfficeList aList = FromXML(xml);
-                Set(aList);
+                OfficeList list = FromXML(xml);
+                Set(list);
             }
             catch (Exception ex)
             {
@@ -601,30 +601,30 @@ namespace TallaVio
         public static OfficeList BuildSample(string aUpperID, int aValue)
         {
             OfficeItem item;
-            OfficeList aList = new OfficeList("fe8d7ad9-a0b3-4143-8dd9-c720e01a67ab", "c71ada6f-41bd-459d-b619-36beb4ca1ecd", new List<OfficeItem>(), 1);
-            aList.UpperIDValue = aUpperID;
-            aList.LowerIDValue = System.Guid.NewGuid().ToString();
+            OfficeList sample = new OfficeList("fe8d7ad9-a0b3-4143-8dd9-c720e01a67ab", "c71ada6f-41bd-459d-b619-36beb4ca1ecd", new List<OfficeItem>(), 1);
+            sample.UpperIDValue = aUpperID;
+            sample.LowerIDValue = System.Guid.NewGuid().ToString();
 
             if (aValue == 1 || aValue == 2 || aValue == 3)
             {
-                item = OfficeItem.BuildSample(aList.LowerIDValue, aValue);
-                aList.AddItem(item);
-                item = OfficeItem.BuildSample(aList.LowerIDValue, aValue);
-                aList.AddItem(item);
-                item = OfficeItem.BuildSample(aList.LowerIDValue, aValue);
-                aList.AddItem(item);
+                item = OfficeItem.BuildSample(sample.LowerIDValue, aValue);
+                sample.AddItem(item);
+                item = OfficeItem.BuildSample(sample.LowerIDValue, aValue);
+                sample.AddItem(item);
+                item = OfficeItem.BuildSample(sample.LowerIDValue, aValue);
+                sample.AddItem(item);
             }
             else
             {
-                item = OfficeItem.BuildSample(aList.LowerIDValue, -1);
-                aList.AddItem(item);
-                item = OfficeItem.BuildSample(aList.LowerIDValue, -1);
-                aList.AddItem(item);
-                item = OfficeItem.BuildSample(aList.LowerIDValue, -1);
-                aList.AddItem(item);
+                item = OfficeItem.BuildSample(sample.LowerIDValue, -1);
+                sample.AddItem(item);
+                item = OfficeItem.BuildSample(sample.LowerIDValue, -1);
+                sample.AddItem(item);
+                item = OfficeItem.BuildSample(sample.LowerIDValue, -1);
+                sample.AddItem(item);
             }
 
-            return aList;
+            return sample;
         }
 
          /// <summary>
@@ -1203,8 +1203,8 @@ namespace TallaVio
                 string whereClause = "UpperID = '" + SqlQuote(mLowerID) + "'";
                 logger.Trace("SqlSelectSubrecords:1: whereClause='" + whereClause + "'");
 
-                OfficeItem aSubItem = new OfficeItem();
-                myReader = aSubItem.SqlOpen("OfficeItem", aConnection, whereClause);
+                OfficeItem subItem = new OfficeItem();
+                myReader = subItem.SqlOpen("OfficeItem", aConnection, whereClause);
                 if (myReader == null)
                 {
                     logger.Info("SqlSelectSubrecords: SqlOpen(OfficeItem) failed");
@@ -1213,7 +1213,7 @@ namespace TallaVio
 
                 while (true)
                 {
-                    rslt = aSubItem.SqlRead(myReader);
+                    rslt = subItem.SqlRead(myReader);
                     if (rslt == TriResult.FAIL)
                     {
                         logger.Info("SqlSelectSubrecords: SqlRead() failed");
@@ -1231,7 +1231,7 @@ namespace TallaVio
                         break;
                     }
 
-                    mTheList.Add(new OfficeItem(aSubItem));
+                    mTheList.Add(new OfficeItem(subItem));
                     rslt = TriResult.SUCCESS;
                 }
 

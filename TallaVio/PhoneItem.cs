@@ -202,13 +202,13 @@ namespace TallaVio
         //------------------------------------------------------------------------
         public PhoneItem FromXML(string xml)
         {
-            PhoneItem myContacts = null;
+            PhoneItem item = null;
             if (xml != null && xml.Length > 0)
             {
                 try
                 {
                     XmlSerializer serializer = new XmlSerializer(typeof(PhoneItem));
-                    myContacts = (PhoneItem) serializer.Deserialize(new StringReader(xml));
+                    item = (PhoneItem) serializer.Deserialize(new StringReader(xml));
                 }
                 catch (Exception ex)
                 {
@@ -217,7 +217,7 @@ namespace TallaVio
 
                 }
             }
-            return myContacts;
+            return item;
         }
 
         /*****************************************************************************/
