@@ -382,7 +382,7 @@ namespace TallaVio
 			{
 				String g1 = "857c615b-caab-4373-a2f8-6424e4729fd4";
 				String g2 = "e9a66883-c708-4dbe-9ac4-c36c859e15f0";
-				OfficeList subrecord1 = new OfficeList (OfficeList.BuildSample(levelID, 3));
+				OfficeList subrecord1 = new OfficeList (OfficeList.BuildSample(levelID, aValue));
 
 				FloorItem fi2 = new FloorItem (g1, g2, subrecord1);
 				fi2.UpperIDValue = aUpperValue;

@@ -405,7 +405,7 @@ namespace TallaVio
         public static TriResult CreateTable(string aTableName, string aDbName, string aUserID, string aPassword)
         {
             return (CreateTable(aTableName, null, null, aDbName, aUserID, aPassword));
-        } //OfficeItem:CreateTable:1:
+        } //OfficeItem:CreateTable:4:
 
         public static TriResult CreateTable(string aTableName, SqlConnection aConnection, SqlTransaction aTrans, string aDbName, string aUserID, string aPassword)
         {
@@ -455,7 +455,7 @@ namespace TallaVio
                 logger.Error("CreateTable: Got ex: " + ex);
                 return (TriResult.FAIL);
             } //try
-        } //OfficeItem:CreateTable:3:
+        } //OfficeItem:CreateTable:5:
 
         public static TriResult DropTable(string aTableName)
         {

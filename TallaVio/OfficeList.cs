@@ -874,7 +874,7 @@ namespace TallaVio
             }
         }
 
-        // SqlUpdateByXXXX Methods
+        // SqlUpdate Methods
 
         /// <summary>
         /// UpdateRecordByLowerId
